@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Web;
+
+namespace SELMELIN.Utilities
+{
+    public static class Templates
+    {
+        public static string GetEmailTemplate(string key, bool fromService=false, string TemplatePath="")
+        {
+            if (!fromService)
+            {
+                if (HttpContext.Current != null)
+                    return File.ReadAllText(HttpContext.Current.Server.MapPath("~/Content/Templates/Email_Templates/") + key + ".txt");
+                else
+                    return File.ReadAllText(TemplatePath + key + ".txt");
+            }
+            else
+            {
+                var patrh = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                var storagePath = Path.Combine(patrh, "Content/Email_Templates/" + key + ".txt");
+                var storageFile = new Uri(storagePath).LocalPath;
+
+
+                return File.ReadAllText(storageFile);
+            }
+        }
+    }
+
+
+}
