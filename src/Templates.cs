@@ -18,7 +18,7 @@ namespace SELMELIN.Utilities
             }
             else
             {
-                var patrh = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                var patrh = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 var storagePath = Path.Combine(patrh, "Content/Email_Templates/" + key + ".txt");
                 var storageFile = new Uri(storagePath).LocalPath;
 

@@ -165,7 +165,7 @@ namespace SELMELIN.Utilities
             TimeZoneInfo serverTimeZone = TimeZoneInfo.Local;
             TimeZoneInfo userTimeZone = null;
             //Hard coded to set default as ME
-            userTimeZone = TimeZones.Where(tz => tz.Id == "GTB Standard Time").FirstOrDefault();
+            userTimeZone = TimeZones.Where(tz => tz.Id == "GTB Standard Time" || tz.Id == "Europe/Athens").FirstOrDefault();
 
             //Mix both date and time into single DateTime object.
             DateTime userTime = new DateTime(dateToConvert.Year, dateToConvert.Month, dateToConvert.Day, timeToConvert.Hours, timeToConvert.Minutes, timeToConvert.Seconds);
@@ -184,7 +184,7 @@ namespace SELMELIN.Utilities
             TimeZoneInfo serverTimeZone = TimeZoneInfo.Local;
             TimeZoneInfo userTimeZone = null;
             //Hard coded to set default as ME
-            userTimeZone = TimeZones.Where(tz => tz.Id == "GTB Standard Time").FirstOrDefault();
+            userTimeZone = TimeZones.Where(tz => tz.Id == "GTB Standard Time" || tz.Id == "Europe/Athens").FirstOrDefault();
 
             //Mix both date and time into single DateTime object.
             DateTime serverTime = new DateTime(dateToConvert.Year, dateToConvert.Month, dateToConvert.Day, timeToConvert.Hours, timeToConvert.Minutes, timeToConvert.Seconds);

@@ -124,7 +124,7 @@ namespace SELMELIN.Utilities.Translation
 
         public static List<string> GetModules(string path = null)
         {
-            return System.IO.Directory.GetDirectories(System.IO.Path.Combine(getPath(path), "Default")).Select(d => (new DirectoryInfo(d)).Name).ToList();
+            return System.IO.Directory.GetDirectories(System.IO.Path.Combine(getPath(path), "default")).Select(d => (new DirectoryInfo(d)).Name).ToList();
         }
 
         public static Dictionary<string, List<Tuple<string, string>>> GetPages(string module, string path = null)

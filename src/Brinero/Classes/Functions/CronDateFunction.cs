@@ -121,6 +121,11 @@ namespace SELMELIN.Utilities {
                 }
             }
             else if (DateIterationType == RelativeType) {
+                // the first occurrence lies one period on, plus at most the three months that the month-crossing rule adds
+                DateTimeOffset firstValidTime = cron_expression.GetNextValidTimeAfter(start_date).Value;
+                TimeSpan period = cron_expression.GetNextValidTimeAfter(firstValidTime).Value - firstValidTime;
+                startDate = GetDateTimesFromCronExpression(cronExpression, start_date, due_date, due_date.Add(period).AddMonths(3), RelativeType, AbsoluteType, RelativeType)[1].Item1;
+                dateTimeInCronExpression = new Tuple<DateTime, DateTime, DateTime>(startDate, startDate.Add(iterationsTimeLapse), startDate);
             }
             return dateTimeInCronExpression;
         }
