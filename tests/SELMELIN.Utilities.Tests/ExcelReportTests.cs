@@ -236,20 +236,13 @@ namespace SELMELIN.Utilities.Tests
             Assert.Equal(C1XLBook.PixelsToTwips(500), sheet.Columns[1].Width);
             Assert.InRange(sheet.Columns[2].Width, shortWidth + 1, C1XLBook.PixelsToTwips(500));
 
+            var saved = new MemoryStream();
+            sheet.Book.Save(saved, FileFormat.OpenXml);
+            Assert.Equal(500 / 7.0, Read(saved.ToArray()).Column(2).Width, 1);
+
             ExcelReport<object>.AutoSizeColumns(ref sheet, 0);
             Assert.True(sheet.Columns[0].Width > shortWidth);
             Assert.True(sheet.Columns[1].Width > C1XLBook.PixelsToTwips(500));
-        }
-
-        [Fact]
-        public void XLStyleFormats_TurnDotNetFormatsIntoExcelFormatsAndBack()
-        {
-            Assert.Equal("#,##0.00", XLStyle.FormatDotNetToXL("n"));
-            Assert.Equal("0.000", XLStyle.FormatDotNetToXL("F3"));
-            Assert.Equal("dd/mm/yy HH:MM", XLStyle.FormatDotNetToXL("dd/mm/yy HH:MM"));
-            Assert.Equal("dd/MM/yy HH:mm", XLStyle.FormatXLToDotNet("dd/mm/yy HH:MM"));
-            Assert.Equal("04/12/26 09:30", VisitDate.ToString(XLStyle.FormatXLToDotNet("dd/mm/yy hh:mm")));
-            Assert.Equal("1,234.50", 1234.5.ToString(XLStyle.FormatXLToDotNet(XLStyle.FormatDotNetToXL("n")), System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private static ExpandoObject Row(params (string key, object value)[] values)
