@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace SELMELIN.Utilities.Tests
@@ -19,6 +20,11 @@ namespace SELMELIN.Utilities.Tests
             Assert.Equal(new[] { 12, 19, 26 }, dates.Values.Select(d => d.Item1.Day));
             Assert.Equal(new[] { 1, 2, 3 }, dates.Keys);
             Assert.Equal(Tuple.Create(new DateTime(2026, 1, 12, 9, 0, 0), new DateTime(2026, 1, 12, 11, 0, 0), new DateTime(2026, 1, 12, 9, 0, 0)), dates[1]);
+
+            // an expression whose fire times end before the end of the recurrence
+            var lastYear = Task.Run(() => CronDateFunction.GetDateTimesFromCronExpression(Weekly + " 2026", Start.AddMonths(11), Due.AddMonths(11), new DateTime(2027, 6, 30), Absolute, Absolute, Relative));
+            Assert.True(lastYear.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(new[] { 14, 21, 28 }, lastYear.Result.Values.Select(d => d.Item1.Day));
         }
 
         [Fact]

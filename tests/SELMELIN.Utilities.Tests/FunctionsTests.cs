@@ -73,6 +73,7 @@ namespace SELMELIN.Utilities.Tests
             Assert.Equal("O''Brien", Functions.EscapeSQLString("O'Brien"));
             Assert.Equal("\"x\"", Functions.GetDoubleQuoteString("x"));
             Assert.True(Functions.ValidateEmail("first.last@mail-host.co.uk").success);
+            Assert.True(Functions.ValidateEmail("info@example.info").success);
         }
 
         [Fact]
@@ -81,7 +82,7 @@ namespace SELMELIN.Utilities.Tests
             Assert.Throws<ArgumentNullException>(() => Functions.CodeWithAppendedZeroes(null, 3));
             Assert.Throws<InvalidOperationException>(() => Functions.CodeWithAppendedZeroes("1234", 3));
             Assert.Equal("**a** and **b", Functions.BoldifyAsterisks("**a** and **b"));
-            foreach (string email in new[] { "", "user@", "user@host", "user@host.toolong", "us er@host.com" })
+            foreach (string email in new[] { "", "user@", "user@host", "user@host.c", "us er@host.com" })
             {
                 ValidateEmailResults result = Functions.ValidateEmail(email);
                 Assert.False(result.success, email);
@@ -178,7 +179,7 @@ namespace SELMELIN.Utilities.Tests
             Assert.Equal("oneilj", UsernameGenerator.New("John", "O'Neil"));
             Assert.Equal("thomas", UsernameGenerator.New("", "Θωμάς"));
             Assert.Equal("psyxi", TransformToLatin.getLatinWord("ψυχή"));
-            Assert.Equal("", TransformToLatin.getLatinWord("ab c"));
+            Assert.Equal("abc", TransformToLatin.getLatinWord("ab c"));
         }
 
         [Fact]
@@ -198,7 +199,8 @@ namespace SELMELIN.Utilities.Tests
             Assert.Equal(new TimeSpan(7, 5, 0), languagefunctions.parseTime("07:05"));
             Assert.Equal("dd-mm-y", languagefunctions.convertDateFormat_SrvToCln("dd-MM-yy"));
             Assert.Equal("mm-dd-y", languagefunctions.convertDateFormat_SrvToCln("yyyy"));
-            Assert.Equal("dd/MM/yyyy", languagefunctions.convertDateFormat_ClnToSrv("dd/MM/yyyy"));
+            Assert.Equal("dd/mm/yy", languagefunctions.convertDateFormat_SrvToCln("dd/MM/yyyy"));
+            Assert.Equal("dd/MM/yyyy", languagefunctions.convertDateFormat_ClnToSrv("dd/mm/yy"));
             Assert.Equal("MM-dd-yy", languagefunctions.convertDateFormat_ClnToSrv("yy"));
             Assert.Equal(1234.5m, languagefunctions.parseDecimal("1234,5"));
             Assert.Equal(0m, languagefunctions.parseDecimal("n/a"));

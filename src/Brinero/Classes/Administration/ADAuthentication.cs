@@ -27,6 +27,8 @@ namespace SELMELIN.Utilities {
                 catch {
                     authentic = false;
                 }
+                search.Dispose();
+                entry.Dispose();
                 return authentic;
             }
             catch (System.Exception) {

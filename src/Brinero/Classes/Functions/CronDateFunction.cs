@@ -39,6 +39,8 @@ namespace SELMELIN.Utilities {
                         dateTimesInCronExpression.Add(i, new Tuple<DateTime, DateTime, DateTime>(dueDate, dueDate.Add(iterationsTimeLapse), dueDate));
                         i++;
                     }
+                    else
+                        break;
                 }
             }
             else if (DateIterationType == RelativeType) {

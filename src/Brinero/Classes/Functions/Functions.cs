@@ -20,7 +20,7 @@ namespace SELMELIN.Utilities {
         }
 
         public static ValidateEmailResults ValidateEmail(string email) {
-            if (!string.IsNullOrWhiteSpace(email) && Regex.IsMatch(email, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$"))
+            if (!string.IsNullOrWhiteSpace(email) && Regex.IsMatch(email, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$"))
                 return new ValidateEmailResults(true);
             else
                 return new ValidateEmailResults(false, "This e-mail is not valid");
@@ -65,14 +65,14 @@ namespace SELMELIN.Utilities {
             parsedString = Regex.Replace(parsedString, @"<o:p>", "");
             parsedString = Regex.Replace(parsedString, @"</o:p>", "");
             parsedString = Regex.Replace(parsedString, @"&nbsp;", " ");
-            parsedString = Regex.Replace(parsedString, @"<table[\s\S]*</table>", "");
+            parsedString = Regex.Replace(parsedString, @"<table[\s\S]*?</table>", "");
             parsedString = Regex.Replace(parsedString, @"<!\[if !supportLists\]>", "");
             parsedString = Regex.Replace(parsedString, @"<!\[endif\]>", "");
             parsedString = Regex.Replace(parsedString, @"[\r\n]+", "\r\n");
-            parsedString = Regex.Replace(parsedString, @"From:(.*?)[$|\r\n]", "");
-            parsedString = Regex.Replace(parsedString, @"To:(.*?)[$|\r\n]", "");
-            parsedString = Regex.Replace(parsedString, @"Sent:(.*?)[$|\r\n]", "");
-            parsedString = Regex.Replace(parsedString, @"Subject:(.*?)[$|\r\n]", "");
+            parsedString = Regex.Replace(parsedString, @"From:(.*?)($|\r\n)", "");
+            parsedString = Regex.Replace(parsedString, @"To:(.*?)($|\r\n)", "");
+            parsedString = Regex.Replace(parsedString, @"Sent:(.*?)($|\r\n)", "");
+            parsedString = Regex.Replace(parsedString, @"Subject:(.*?)($|\r\n)", "");
             parsedString = parsedString.Trim();
             return parsedString;
         }

@@ -65,7 +65,8 @@ namespace SELMELIN.Utilities {
             else
                 image = ResizeImage(image, image.Width, image.Height, 72);
 
-            image.Save(path, jpegCodec, encoderParams);
+            using (image)
+                image.Save(path, jpegCodec, encoderParams);
 
         }
 
@@ -101,8 +102,9 @@ namespace SELMELIN.Utilities {
         public static string GenerateThumbnail(string base64_img) {
             byte[] bitmapData = Convert.FromBase64String(FixBase64ForImage(base64_img));
 
-            using (var streamBitmap = new MemoryStream(bitmapData)) {
-                var originalimage = new Bitmap(Image.FromStream(streamBitmap));
+            using (var streamBitmap = new MemoryStream(bitmapData))
+            using (var decodedImage = Image.FromStream(streamBitmap))
+            using (var originalimage = new Bitmap(decodedImage)) {
 
                 Image img = (Image)originalimage;
                 decimal Rate = 0;
@@ -134,6 +136,7 @@ namespace SELMELIN.Utilities {
 
                 var converter = new ImageConverter();
                 var compressedByteImage = (byte[])converter.ConvertTo(VisitorBadgeThumbNail, typeof(byte[]));
+                VisitorBadgeThumbNail.Dispose();
                 return base64_img.Substring(0, base64_img.IndexOf(',') + 1) + Convert.ToBase64String(compressedByteImage.ToArray());
             }
         }

@@ -52,6 +52,7 @@ namespace SELMELIN.Utilities
                 password.Insert(NextInt(rng, 0, password.Count), rcs[NextInt(rng, 0, rcs.Length)]);
             }
 
+            rng.Dispose();
             return new string(password.ToArray());
         }
 

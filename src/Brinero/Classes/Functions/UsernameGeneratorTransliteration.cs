@@ -59,7 +59,7 @@ namespace SELMELIN.Utilities
                 }
                 else
                 {
-                    return "";
+                    continue;
                 }
             }
             return latin_word;

@@ -115,7 +115,7 @@ namespace SELMELIN.Utilities
         {
             string javaScriptDateFormatString = "mm-dd-y";
             if (serverDateFormatString.Trim() == "MM-dd-yy") javaScriptDateFormatString = "mm-dd-y";
-            else if (serverDateFormatString.Trim() == "dd/MM/yyyy") javaScriptDateFormatString = "dd/MM/yyyy";
+            else if (serverDateFormatString.Trim() == "dd/MM/yyyy") javaScriptDateFormatString = "dd/mm/yy";
             else if (serverDateFormatString.Trim() == "dd-MM-yy") javaScriptDateFormatString = "dd-mm-y";
             return javaScriptDateFormatString;
         }
@@ -125,7 +125,7 @@ namespace SELMELIN.Utilities
         {
             string serverDateFormatString = "MM-dd-yy";
             if (javascriptDateFormatString.Trim() == "mm-dd-y") serverDateFormatString = "MM-dd-yy";
-            else if (javascriptDateFormatString.Trim() == "dd/MM/yyyy") serverDateFormatString = "dd/MM/yyyy";
+            else if (javascriptDateFormatString.Trim() == "dd/mm/yy") serverDateFormatString = "dd/MM/yyyy";
             else if (javascriptDateFormatString.Trim() == "dd-mm-y") serverDateFormatString = "dd-MM-yy";
             return serverDateFormatString;
         }
