@@ -129,7 +129,7 @@ namespace SELMELIN.Utilities.Tests
             TranslatorFactory.SetSQLInstantiator((language, page) => language == "el" && page == "list" ? sql : null);
             Assert.Same(sql, TranslatorFactory.GetTranslator(0, "crm", "customers", "el", "list", TranslatorType.Sql, root));
             TranslatorFactory.SetTranslatorType(TranslatorType.Xml);
-            Assert.IsType<DummyTranslator>(TranslatorFactory.GetTranslator(0, "crm", "customers", "el", "list", path: root));
+            Assert.IsType<XMLTranslator>(TranslatorFactory.GetTranslator(0, "crm", "customers", "el", "list", path: root));
             Assert.NotSame(sql, TranslatorFactory.GetTranslator(0, "crm", "customers", "el", "list", path: root));
             TranslatorFactory.SetTranslatorType(TranslatorType.Invalid);
             Assert.Same(sql, TranslatorFactory.GetTranslator(0, "crm", "customers", "el", "list", path: root));

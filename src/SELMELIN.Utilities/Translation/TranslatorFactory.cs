@@ -29,6 +29,7 @@ namespace SELMELIN.Utilities.Translation
             }catch(Exception e)
             {
                 _Path = string.Empty;
+                throw;
             }
         }
 
@@ -40,7 +41,8 @@ namespace SELMELIN.Utilities.Translation
         public static void SetLogUnknown(bool logUnknown)
         {
             _LogUnknown = logUnknown;
-            _Infos.ForEach(i => i.setLogging(_LogUnknown));
+            lock (_Infos)
+                _Infos.ForEach(i => i.setLogging(_LogUnknown));
         }
 
         public static void SetTranslatorType(TranslatorType type)
@@ -70,9 +72,9 @@ namespace SELMELIN.Utilities.Translation
                     return true;
 
                 // renew
-                translator = new DummyTranslator(file, companyId, language, TranslatorFactory.RequestTranslator);
+                translator = new XMLTranslator(file, companyId, language, TranslatorFactory.RequestTranslator);
                 _lastUpdate = DateTime.Now;
-                return (translator as DummyTranslator).load(logUnknown);
+                return (translator as XMLTranslator).load(logUnknown);
             }
 
             internal ITranslator getTranslator()
@@ -82,7 +84,7 @@ namespace SELMELIN.Utilities.Translation
 
             internal void setLogging(bool logUnknown)
             {
-                (translator as DummyTranslator)?.setLogging(logUnknown);
+                (translator as XMLTranslator)?.setLogging(logUnknown);
             }
         }
 
@@ -192,11 +194,15 @@ namespace SELMELIN.Utilities.Translation
             if (baseEnd < 0 || !isUnderBase(file.Substring(0, baseEnd), file.Replace(COMPANY, companyName).Replace(LANGUAGE, language)))
                 return null;
 
-            var trans = _Infos.ToList().FirstOrDefault(i => i.file == file && i.companyId == companyId && i.language == language);
-            if (trans == null)
+            TranslatorInfo trans;
+            lock (_Infos)
             {
-                trans = new TranslatorInfo(file, companyId, language);
-                _Infos.Add(trans);
+                trans = _Infos.ToList().FirstOrDefault(i => i.file == file && i.companyId == companyId && i.language == language);
+                if (trans == null)
+                {
+                    trans = new TranslatorInfo(file, companyId, language);
+                    _Infos.Add(trans);
+                }
             }
 
             if (trans.load(_LogUnknown))

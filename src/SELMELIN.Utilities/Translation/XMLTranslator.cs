@@ -78,9 +78,12 @@ namespace SELMELIN.Utilities.Translation
         private string do_translate(string key, string fallback)
         {
             key = key.ToLowerInvariant();
-            if (_translations.ContainsKey(key))
+            lock (_lock)
             {
-                return _translations[key];
+                if (_translations.ContainsKey(key))
+                {
+                    return _translations[key];
+                }
             }
 
             if (_companyId != 0 && _translatorRequest != null)
