@@ -84,7 +84,7 @@ namespace SELMELIN.Utilities.Reporting
                     {
                         dateFormat = new XLStyle(report);
                         ImageStyle = new XLStyle(report);
-                        dateFormat.Format = XLStyle.FormatDotNetToXL("dd/mm/yy HH:MM");
+                        dateFormat.Format = XLStyle.FormatDotNetToXL("dd/MM/yy HH:mm");
                         numberFormat = new XLStyle(report);
                         numberFormat.Format = XLStyle.FormatDotNetToXL("n");
                         ColumnsStyle = new XLStyle(report);
@@ -126,15 +126,20 @@ namespace SELMELIN.Utilities.Reporting
                             report.Sheets.Add(SheetName + "-" + sheetCounter.ToString());
                             sheet = report.Sheets[sheetCounter];
                             RowIndex = 0;
-                            if (withDefaultHeaderStyles)
-                                createHeaderRow(columnNames, dynamicHeaderStyle);
-                            else
-                                createHeaderRow(columnNames);
-                            RowIndex++;
+                            if (columnNames != null && columnNames.Count() > 0)
+                            {
+                                if (withDefaultHeaderStyles)
+                                    createHeaderRow(columnNames, dynamicHeaderStyle);
+                                else
+                                    createHeaderRow(columnNames);
+                                RowIndex++;
+                            }
                         }
                         IDictionary<string, Object> myobj = (IDictionary<string, Object>)obj;
                         foreach (var property in myobj)
                         {
+                            if (!propertiesNamesIndex.Any(h => h.name == property.Key))
+                                continue;
                             WriteValue(property, RowIndex, null);
                             XLStyle dynamicCellStyle = new XLStyle(report);
                             if (withDefaultCellStyles)
@@ -166,6 +171,7 @@ namespace SELMELIN.Utilities.Reporting
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -296,7 +302,7 @@ namespace SELMELIN.Utilities.Reporting
                     HeaderStyling = new XLStyle(report);
                     dateFormat = new XLStyle(report);
                     ImageStyle = new XLStyle(report);
-                    dateFormat.Format = XLStyle.FormatDotNetToXL("dd/mm/yy HH:MM");
+                    dateFormat.Format = XLStyle.FormatDotNetToXL("dd/MM/yy HH:mm");
                     numberFormat = new XLStyle(report);
                     numberFormat.Format = XLStyle.FormatDotNetToXL("n");
                     RowsStyle = new XLStyle(report);
@@ -334,9 +340,11 @@ namespace SELMELIN.Utilities.Reporting
                             sheetCounter++;
                             report.Sheets.Add(SheetName + "-" + sheetCounter.ToString());
                             sheet = report.Sheets[sheetCounter];
+                            RowIndex = 0;
                             if (hasHeaders)
                             {
                                 createHeaderRow();
+                                RowIndex++;
                             }
                         }
                         foreach (PropertyInfo property in objType.GetProperties())
@@ -370,6 +378,7 @@ namespace SELMELIN.Utilities.Reporting
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -405,7 +414,7 @@ namespace SELMELIN.Utilities.Reporting
                     HeaderStyling = new XLStyle(report);
                     dateFormat = new XLStyle(report);
                     ImageStyle = new XLStyle(report);
-                    dateFormat.Format = XLStyle.FormatDotNetToXL("dd/mm/yy HH:MM");
+                    dateFormat.Format = XLStyle.FormatDotNetToXL("dd/MM/yy HH:mm");
                     numberFormat = new XLStyle(report);
                     numberFormat.Format = XLStyle.FormatDotNetToXL("n");
                     RowsStyle = new XLStyle(report);
@@ -443,9 +452,11 @@ namespace SELMELIN.Utilities.Reporting
                             sheetCounter++;
                             report.Sheets.Add(SheetName + "-" + sheetCounter.ToString());
                             sheet = report.Sheets[sheetCounter];
+                            RowIndex = 0;
                             if (hasHeaders)
                             {
                                 createHeaderRowEE();
+                                RowIndex++;
                             }
                         }
                         foreach (PropertyInfo property in objType.GetProperties())
@@ -486,6 +497,7 @@ namespace SELMELIN.Utilities.Reporting
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -523,20 +535,20 @@ namespace SELMELIN.Utilities.Reporting
                         if (!string.IsNullOrWhiteSpace(item.Key))
                         {
                             report.Sheets.Add(item.Key);
-                            sheet.DefaultRowHeight = 5;
                             sheet = report.Sheets[sheetIndex];
+                            sheet.DefaultRowHeight = 5;
                         }
                         else
                         {
                             report.Sheets.Add("Sheet - " + sheetIndex.ToString());
-                            sheet.DefaultRowHeight = 5;
                             sheet = report.Sheets[sheetIndex];
+                            sheet.DefaultRowHeight = 5;
                         }
                     }
                     HeaderStyling = new XLStyle(report);
                     dateFormat = new XLStyle(report);
                     ImageStyle = new XLStyle(report);
-                    dateFormat.Format = XLStyle.FormatDotNetToXL("dd/mm/yy HH:MM");
+                    dateFormat.Format = XLStyle.FormatDotNetToXL("dd/MM/yy HH:mm");
                     numberFormat = new XLStyle(report);
                     numberFormat.Format = XLStyle.FormatDotNetToXL("n");
                     RowsStyle = new XLStyle(report);
@@ -602,6 +614,7 @@ namespace SELMELIN.Utilities.Reporting
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -661,11 +674,11 @@ namespace SELMELIN.Utilities.Reporting
 
                 if (h.name == "questionnaire_question_answer_id")
                 {
-                    answerID = Convert.ToInt32(value.ToString());
+                    answerID = Convert.ToInt32(value?.ToString());
                 }
                 if (h.name == "score")
                 {
-                    score = Convert.ToInt32(value.ToString());
+                    score = Convert.ToInt32(value?.ToString());
                 }
             }
         }
@@ -866,6 +879,8 @@ namespace SELMELIN.Utilities.Reporting
             {
                 foreach (PropertyInfo prop in objType.GetProperties())
                 {
+                    if (Attribute.IsDefined(prop, typeof(ExcelReportIgnore)))
+                        continue;
                     if (Attribute.IsDefined(prop, typeof(ExcelReportColumn)))
                     {
                         ExcelReportColumn headerAttribute = prop.GetCustomAttribute<ExcelReportColumn>(false);
@@ -882,7 +897,7 @@ namespace SELMELIN.Utilities.Reporting
                     {
                         for (int cell = 0; cell < propertiesNamesIndex.Count; cell++)
                         {
-                            if ((string)sheet[0, cell].Value == null)
+                            if ((string)sheet[0, cell].Value == null && !propertiesNamesIndex.Any(p => p.index == cell))
                             {
                                 sheet[0, cell].Value = propertyname.name;
                                 propertyname.index = cell;
@@ -961,7 +976,8 @@ namespace SELMELIN.Utilities.Reporting
                     ver++;
                 }
                 MonthToDay = MonthToDay + sumPerDay;
-                vsTargetPerc = (Math.Round(((decimal)MonthToDay / (decimal)sum_visit_target) * 100, 2)).ToString() + "%";
+                if (sum_visit_target != 0)
+                    vsTargetPerc = (Math.Round(((decimal)MonthToDay / (decimal)sum_visit_target) * 100, 2)).ToString() + "%";
                 SetStyleAndValueCustom("ΣΥΝΟΛΟ ΕΠΙΣΚΕΨΕΩΝ ΗΜΕΡΑΣ", ver, hor, Color.FromArgb(214, 227, 188), XLLineStyleEnum.Medium);
                 SetStyleAndValueCustom(sumPerDay.ToString(), ver, hor + 1, Color.White, XLLineStyleEnum.Medium);
                 ver++;

@@ -43,8 +43,9 @@ namespace C1.C1Excel
             BorderTop = BorderBottom = BorderLeft = BorderRight = style;
         }
 
-        // .NET standard numeric formats (n, f, p with their precision) to Excel's; any other
-        // format is written in Excel's own codes already and stays as it is
+        // .NET standard numeric formats (n, f, p with their precision) to Excel's; a custom date
+        // format such as dd/MM/yy HH:mm reads the same in Excel, where m next to h is the minute,
+        // and stays as it is
         public static string FormatDotNetToXL(string format)
         {
             Match standard = Regex.Match(format ?? string.Empty, @"^([NnFfPp])(\d*)$");

@@ -37,6 +37,13 @@ namespace SELMELIN.Utilities.Tests
         public string Secret { get; set; }
     }
 
+    public class Answer
+    {
+        public string comment { get; set; }
+        [ExcelReportColumn(columnName = "Score", position = 0)]
+        public int? score { get; set; }
+    }
+
     public class ExcelReportTests
     {
         private static readonly DateTime VisitDate = new DateTime(2026, 12, 4, 9, 30, 0);
@@ -72,7 +79,7 @@ namespace SELMELIN.Utilities.Tests
             Assert.Equal(XLBorderStyleValues.Thin, ws.Cell(1, 1).Style.Border.TopBorder);
             Assert.Equal("Acme", ws.Cell(2, 1).GetString());
             Assert.Equal(VisitDate, ws.Cell(2, 2).GetDateTime());
-            Assert.Equal("dd/mm/yy HH:MM", ws.Cell(2, 2).Style.NumberFormat.Format);
+            Assert.Equal("dd/MM/yy HH:mm", ws.Cell(2, 2).Style.NumberFormat.Format);
             Assert.Equal("01:30:00", ws.Cell(2, 3).GetString());
             Assert.Equal("Open", ws.Cell(2, 4).GetString());
             Assert.Equal("9", ws.Cell(3, 4).GetString());
@@ -82,6 +89,19 @@ namespace SELMELIN.Utilities.Tests
             Assert.Equal(new Uri("https://example.com/acme"), ws.Cell(2, 7).Hyperlink.ExternalAddress);
             Assert.False(ws.Cell(3, 7).HasHyperlink);
             Assert.Equal(7, ws.Cell(2, 8).GetDouble());
+
+            Assert.Throws<KeyNotFoundException>(() => new ExcelReport<Visit>().ExportExcel(Visits(), "Visits", true));
+        }
+
+        [Fact]
+        public void ExportExcel_WithoutHeadersKeepsPositionedColumnsAndEmptyScores()
+        {
+            var answers = new List<Answer> { new Answer { comment = "Late", score = null }, new Answer { comment = "Fine", score = 5 } };
+
+            IXLWorksheet ws = Read(new ExcelReport<Answer>().ExportExcel(answers, "Answers", false));
+
+            Assert.Equal(new[] { "", "Late" }, new[] { 1, 2 }.Select(c => ws.Cell(1, c).GetString()));
+            Assert.Equal(new[] { "5", "Fine" }, new[] { 1, 2 }.Select(c => ws.Cell(2, c).GetString()));
         }
 
         [Fact]
