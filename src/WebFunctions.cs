@@ -10,13 +10,15 @@ namespace SELMELIN.Utilities
     {
         public static System.Drawing.Bitmap MakeCaptchaImg(string txt, int wid, int hgt, string font_family_name)
         {
+            Bitmap bm = null;
+            Graphics gr = null;
             try
             {
                 // 1. Make a Bitmap object to hold the image.
-                Bitmap bm = new Bitmap(wid, hgt);
+                bm = new Bitmap(wid, hgt);
 
                 // 2. Make a Graphics object to draw on the Bitmap.
-                Graphics gr = Graphics.FromImage(bm);
+                gr = Graphics.FromImage(bm);
 
                 gr.SmoothingMode = SmoothingMode.HighQuality;
                 RectangleF rect = new RectangleF(0, 0, wid, hgt);
@@ -36,7 +38,8 @@ namespace SELMELIN.Utilities
                     font_size -= 1;
 
                     // See how big this guess string is using this font
-                    the_font = new Font("Arial", font_size, FontStyle.Bold, GraphicsUnit.Pixel);
+                    the_font?.Dispose();
+                    the_font = new Font(font_family_name, font_size, FontStyle.Bold, GraphicsUnit.Pixel);
                     guess_size = gr.MeasureString(txt, the_font);
                 } while ((guess_size.Width > wid ||
                     guess_size.Height > hgt));
@@ -48,7 +51,7 @@ namespace SELMELIN.Utilities
                 // Draw the text on a temporary path.
                 GraphicsPath path = new GraphicsPath();
                 path.AddString(txt, the_font.FontFamily,
-                    Convert.ToInt32(the_font.Style), 24, 
+                    Convert.ToInt32(the_font.Style), the_font.Size, 
                     rect, sf);
 
                 // Warp the path.
@@ -99,6 +102,8 @@ namespace SELMELIN.Utilities
             }
             catch (Exception)
             {
+                gr?.Dispose();
+                bm?.Dispose();
                 return null;
             }
         }
@@ -111,13 +116,13 @@ namespace SELMELIN.Utilities
             using (RandomNumberGenerator rand = new RNGCryptoServiceProvider())
             {
                 for (int i = 1; i <= 6; i++)
-                    password += alphabets.GetValue(SecureNext(rand, 1, alphabets.Length));
+                    password += alphabets.GetValue(SecureNext(rand, 0, alphabets.Length));
 
                 for (int k = 1; k <= 2; k++)
-                    password += numbers.GetValue(SecureNext(rand, 1, numbers.Length));
+                    password += numbers.GetValue(SecureNext(rand, 0, numbers.Length));
 
                 for (int b = 1; b <= 2; b++)
-                    password += specialChars.GetValue(SecureNext(rand, 1, specialChars.Length));
+                    password += specialChars.GetValue(SecureNext(rand, 0, specialChars.Length));
             }
 
             return password;

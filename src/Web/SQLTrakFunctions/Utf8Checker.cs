@@ -122,8 +122,8 @@ namespace SELMELIN.Utilities
                     return false;
                 }
 
-                // Three bytes
-                if (buffer[position + 1] < 128 || buffer[position + 1] > 191 || buffer[position + 2] < 128 || buffer[position + 2] > 191)
+                // Three bytes; after 237 no surrogates (160 to 191)
+                if (buffer[position + 1] < 128 || buffer[position + 1] > (ch == 237 ? 159 : 191) || buffer[position + 2] < 128 || buffer[position + 2] > 191)
                 {
                     bytes = 0;
                     return false;
