@@ -197,7 +197,7 @@ namespace SELMELIN.Utilities.Translation
             TranslatorInfo trans;
             lock (_Infos)
             {
-                trans = _Infos.ToList().FirstOrDefault(i => i.file == file && i.companyId == companyId && i.language == language);
+                trans = _Infos.FirstOrDefault(i => i.file == file && i.companyId == companyId && i.language == language);
                 if (trans == null)
                 {
                     trans = new TranslatorInfo(file, companyId, language);
