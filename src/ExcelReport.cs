@@ -71,7 +71,7 @@ namespace SELMELIN.Utilities.Reporting
             try
             {
                 if (withDefaultExcelStyles)
-                    report.CompatibilityMode = CompatibilityMode.Excel2007; ;
+                    report.CompatibilityMode = CompatibilityMode.Excel2007;
                 sheet = report.Sheets[0];
                 sheet.Name = SheetName;
                 if (list.Count > 0)
@@ -119,7 +119,7 @@ namespace SELMELIN.Utilities.Reporting
                     }
                     foreach (T listItem in DataList)
                     {
-                        object obj = (object)listItem;
+                        object obj = listItem;
                         if (RowIndex == 1000000)
                         {
                             sheetCounter++;
@@ -205,19 +205,19 @@ namespace SELMELIN.Utilities.Reporting
                 }
                 if (cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()].ContainsKey("BorderBottom"))
                 {                    
-                    cellStyle.BorderBottom = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderBottom"].ToString());
+                    cellStyle.BorderBottom = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderBottom"]);
                 }
                 if (cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()].ContainsKey("BorderRight"))
                 {
-                    cellStyle.BorderRight = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderRight"].ToString());
+                    cellStyle.BorderRight = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderRight"]);
                 }
                 if (cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()].ContainsKey("BorderTop"))
                 {
-                    cellStyle.BorderTop = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderTop"].ToString());
+                    cellStyle.BorderTop = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderTop"]);
                 }
                 if (cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()].ContainsKey("BorderLeft"))
                 {
-                    cellStyle.BorderLeft = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderLeft"].ToString());
+                    cellStyle.BorderLeft = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderLeft"]);
                 }
             }            
         }
@@ -290,7 +290,7 @@ namespace SELMELIN.Utilities.Reporting
         {
             try
             {
-                report.CompatibilityMode = CompatibilityMode.Excel2007; ;
+                report.CompatibilityMode = CompatibilityMode.Excel2007;
                 sheet = report.Sheets[0];
                 sheet.Name = SheetName;
                 if (list.Count > 0)
@@ -334,7 +334,7 @@ namespace SELMELIN.Utilities.Reporting
                     }
                     foreach (T listItem in DataList)
                     {
-                        object obj = (object)listItem;
+                        object obj = listItem;
                         if (RowIndex == 1000000)
                         {
                             sheetCounter++;
@@ -402,7 +402,7 @@ namespace SELMELIN.Utilities.Reporting
         {
             try
             {
-                report.CompatibilityMode = CompatibilityMode.Excel2007; ;
+                report.CompatibilityMode = CompatibilityMode.Excel2007;
                 sheet = report.Sheets[0];
                 sheet.Name = SheetName;
                 if (list.Count > 0)
@@ -446,7 +446,7 @@ namespace SELMELIN.Utilities.Reporting
                     }
                     foreach (T listItem in DataList)
                     {
-                        object obj = (object)listItem;
+                        object obj = listItem;
                         if (RowIndex == 1000000)
                         {
                             sheetCounter++;
@@ -518,7 +518,7 @@ namespace SELMELIN.Utilities.Reporting
         {
             try
             {
-                report.CompatibilityMode = CompatibilityMode.Excel2007; ;
+                report.CompatibilityMode = CompatibilityMode.Excel2007;
                 int sheetIndex = 0;
                 foreach (KeyValuePair<string, Tuple<object, List<string>, Type>> item in data)
                 {
@@ -960,7 +960,7 @@ namespace SELMELIN.Utilities.Reporting
                 ver++;
                 foreach (T listItem in list)
                 {
-                    object obj = (object)listItem;
+                    object obj = listItem;
                     ObjProperties = (IDictionary<string, Object>)obj;
                     if (!string.IsNullOrWhiteSpace(ObjProperties["comments_" + col.ToString("dd - MMMM - yyyy", System.Globalization.CultureInfo.InvariantCulture).Replace(" - ","_").ToLower()].ToString()))
                     {
@@ -977,7 +977,7 @@ namespace SELMELIN.Utilities.Reporting
                 }
                 MonthToDay = MonthToDay + sumPerDay;
                 if (sum_visit_target != 0)
-                    vsTargetPerc = (Math.Round(((decimal)MonthToDay / (decimal)sum_visit_target) * 100, 2)).ToString() + "%";
+                    vsTargetPerc = (Math.Round(((decimal)MonthToDay / sum_visit_target) * 100, 2)).ToString() + "%";
                 SetStyleAndValueCustom("ΣΥΝΟΛΟ ΕΠΙΣΚΕΨΕΩΝ ΗΜΕΡΑΣ", ver, hor, Color.FromArgb(214, 227, 188), XLLineStyleEnum.Medium);
                 SetStyleAndValueCustom(sumPerDay.ToString(), ver, hor + 1, Color.White, XLLineStyleEnum.Medium);
                 ver++;
@@ -988,7 +988,7 @@ namespace SELMELIN.Utilities.Reporting
                 SetStyleAndValueCustom(sum_visit_target.ToString(), ver, hor + 1, Color.White, XLLineStyleEnum.Medium);
                 ver++;
                 SetStyleAndValueCustom("VS  ΣΤΟΧΟΥ", ver, hor, Color.FromArgb(229, 184, 183), XLLineStyleEnum.Medium);
-                SetStyleAndValueCustom(vsTargetPerc.ToString(), ver, hor + 1, Color.White, XLLineStyleEnum.Medium);
+                SetStyleAndValueCustom(vsTargetPerc, ver, hor + 1, Color.White, XLLineStyleEnum.Medium);
                 ver++;
                 ver++;
                 hor = hor + 4;

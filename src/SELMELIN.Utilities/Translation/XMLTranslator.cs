@@ -59,7 +59,7 @@ namespace SELMELIN.Utilities.Translation
                         string text = literal.Value;
 
                         _translations[key] = text;
-                    };
+                    }
 
                     return false;
                 } );

@@ -24,7 +24,7 @@ namespace SELMELIN.Utilities {
             DateTime startDateFromIteration = new DateTime();
             DateTime dueDateFromIteration = new DateTime();
             int startDayOfIteration = startDate.Day;
-            TimeSpan iterationsTimeLapse = due_date - start_date; ;
+            TimeSpan iterationsTimeLapse = due_date - start_date;
 
             int i = 1;
             if (DateIterationType == AbsoluteType) {

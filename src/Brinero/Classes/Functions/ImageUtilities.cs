@@ -13,8 +13,6 @@ namespace SELMELIN.Utilities {
         // private declarations
         private static Dictionary<string, ImageCodecInfo> m_encoders;
 
-        private static void New() { }
-
 
         public static Dictionary<string, ImageCodecInfo> Encoders {
             get {
@@ -106,7 +104,7 @@ namespace SELMELIN.Utilities {
             using (var decodedImage = Image.FromStream(streamBitmap))
             using (var originalimage = new Bitmap(decodedImage)) {
 
-                Image img = (Image)originalimage;
+                Image img = originalimage;
                 decimal Rate = 0;
 
                 int NewHeight = 0, NewWidth = 0;
@@ -137,7 +135,7 @@ namespace SELMELIN.Utilities {
                 var converter = new ImageConverter();
                 var compressedByteImage = (byte[])converter.ConvertTo(VisitorBadgeThumbNail, typeof(byte[]));
                 VisitorBadgeThumbNail.Dispose();
-                return base64_img.Substring(0, base64_img.IndexOf(',') + 1) + Convert.ToBase64String(compressedByteImage.ToArray());
+                return base64_img.Substring(0, base64_img.IndexOf(',') + 1) + Convert.ToBase64String(compressedByteImage);
             }
         }
 

@@ -182,7 +182,7 @@ namespace SELMELIN.Utilities
         public static string convertCodeListToCommaSepStr(List<string> idList)
         {
             string Combined = "";
-            if (idList == null) return Combined = ""; ;
+            if (idList == null) return Combined;
             foreach (string Elem in idList)
                 Combined = Combined + "," + Elem;
 
