@@ -18,8 +18,8 @@ namespace SELMELIN.Utilities
             }
             else
             {
-                var patrh = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
-                var storagePath = Path.Combine(patrh, "Content/Email_Templates/" + key + ".txt");
+                var assemblyFolder = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
+                var storagePath = Path.Combine(assemblyFolder, "Content/Email_Templates/" + key + ".txt");
                 var storageFile = new Uri(storagePath).LocalPath;
 
 

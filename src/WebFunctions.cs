@@ -28,8 +28,6 @@ namespace SELMELIN.Utilities
                 // Find the largest font size that's small enough
                 // for the guess string to fit in the window.
                 SizeF guess_size;
-
-                guess_size = new SizeF();
                 Font the_font = null;
                 float font_size = hgt + 1;
                 do
@@ -168,17 +166,16 @@ namespace SELMELIN.Utilities
             //To get The TimeZoneInfo of User Timezone 
             var TimeZones = TimeZoneInfo.GetSystemTimeZones();
             TimeZoneInfo serverTimeZone = TimeZoneInfo.Local;
-            TimeZoneInfo userTimeZone = null;
             //Hard coded to set default as ME
-            userTimeZone = TimeZones.Where(tz => tz.Id == "GTB Standard Time" || tz.Id == "Europe/Athens").FirstOrDefault();
+            TimeZoneInfo userTimeZone = TimeZones.Where(tz => tz.Id == "GTB Standard Time" || tz.Id == "Europe/Athens").FirstOrDefault();
 
             //Mix both date and time into single DateTime object.
             DateTime userTime = new DateTime(dateToConvert.Year, dateToConvert.Month, dateToConvert.Day, timeToConvert.Hours, timeToConvert.Minutes, timeToConvert.Seconds);
 
             //Converting User time to server timezone.
-            DateTime utcDateTime = TimeZoneInfo.ConvertTime(userTime, userTimeZone, serverTimeZone);
+            DateTime serverDateTime = TimeZoneInfo.ConvertTime(userTime, userTimeZone, serverTimeZone);
 
-            return utcDateTime;
+            return serverDateTime;
 
         }
 
@@ -187,9 +184,8 @@ namespace SELMELIN.Utilities
             //To get The TimeZoneInfo of User Timezone 
             var TimeZones = TimeZoneInfo.GetSystemTimeZones();
             TimeZoneInfo serverTimeZone = TimeZoneInfo.Local;
-            TimeZoneInfo userTimeZone = null;
             //Hard coded to set default as ME
-            userTimeZone = TimeZones.Where(tz => tz.Id == "GTB Standard Time" || tz.Id == "Europe/Athens").FirstOrDefault();
+            TimeZoneInfo userTimeZone = TimeZones.Where(tz => tz.Id == "GTB Standard Time" || tz.Id == "Europe/Athens").FirstOrDefault();
 
             //Mix both date and time into single DateTime object.
             DateTime serverTime = new DateTime(dateToConvert.Year, dateToConvert.Month, dateToConvert.Day, timeToConvert.Hours, timeToConvert.Minutes, timeToConvert.Seconds);

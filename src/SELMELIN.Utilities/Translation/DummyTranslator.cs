@@ -253,7 +253,7 @@ namespace SELMELIN.Utilities.Translation
                 }
                 return null;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }

@@ -26,7 +26,7 @@ namespace SELMELIN.Utilities.Translation
             try
             {
                 _Path = Path.GetFullPath(files_path.Replace("~", rootPath));
-            }catch(Exception e)
+            }catch(Exception)
             {
                 _Path = string.Empty;
                 throw;
@@ -116,7 +116,7 @@ namespace SELMELIN.Utilities.Translation
 
                 toRet = new Tuple<int, List<string>>(version, languages);
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 toRet = null;
             }

@@ -105,7 +105,7 @@ namespace SELMELIN.Utilities.Translation
                 {
                     withLockedFile((doc) => { addTranslation(doc, key, translation); return true; });
                 }
-                catch(Exception e){}
+                catch(Exception){}
             }
 
             return translation;
@@ -253,7 +253,7 @@ namespace SELMELIN.Utilities.Translation
                 }
                 return null;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }

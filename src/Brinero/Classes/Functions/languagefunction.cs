@@ -63,7 +63,7 @@ namespace SELMELIN.Utilities
                     errorstring = errorstring + "key : " + key;
                 }
             }
-            catch (Exception ex) { string resultstr = ex.Message; }
+            catch (Exception) { }
         }
 
 
@@ -82,9 +82,7 @@ namespace SELMELIN.Utilities
         {
             DateTime cutoffDate = new DateTime(1900, 01, 01);
             if (sourceDate < cutoffDate) return "";
-            string formattedDate = null;
-            formattedDate = sourceDate.ToString(serverDateFormatString, DateTimeFormatInfo.InvariantInfo);
-            return formattedDate;
+            return sourceDate.ToString(serverDateFormatString, DateTimeFormatInfo.InvariantInfo);
         }
         public static string formatDate(DateTime? sourceDate, string serverDateFormatString)
         {
@@ -147,9 +145,7 @@ namespace SELMELIN.Utilities
         public static string renderDecimal(decimal decimNo, string selectedSeparator)
         {
             string result = decimNo.ToString("F2", CultureInfo.InvariantCulture);
-            string result2 = "0";
-            result2 = result.Replace(".", selectedSeparator);
-            return result2;
+            return result.Replace(".", selectedSeparator);
         }
 
         //convert an Int list to a comma seperated list of ints
