@@ -46,23 +46,23 @@ namespace SELMELIN.Utilities {
             else if (DateIterationType == RelativeType) {
                 DateTimeOffset? nextValidTimeAfterStartDate = cron_expression.GetNextValidTimeAfter(start_date);
                 DateTimeOffset? secondValidTimeAfterStartDate = cron_expression.GetNextValidTimeAfter(nextValidTimeAfterStartDate.Value.LocalDateTime);
-                TimeSpan timeSpanBofereNextValidTimeAfterStartDateAndNextValidTimeAfterDueDate = (secondValidTimeAfterStartDate.Value.LocalDateTime - nextValidTimeAfterStartDate.Value.LocalDateTime);
+                TimeSpan period = (secondValidTimeAfterStartDate.Value.LocalDateTime - nextValidTimeAfterStartDate.Value.LocalDateTime);
                 if (Math.Abs(secondValidTimeAfterStartDate.Value.LocalDateTime.Month - nextValidTimeAfterStartDate.Value.LocalDateTime.Month) > 0) {
                     isCrossingMonths = true;
 
                     if (secondValidTimeAfterStartDate.Value.LocalDateTime.Month > 2 && !(2 < nextValidTimeAfterStartDate.Value.LocalDateTime.Month)) {
-                        timeSpanBofereNextValidTimeAfterStartDateAndNextValidTimeAfterDueDate = timeSpanBofereNextValidTimeAfterStartDateAndNextValidTimeAfterDueDate.Add(new TimeSpan(2, 0, 0, 0));
+                        period = period.Add(new TimeSpan(2, 0, 0, 0));
                     }
                 }
                 while (dueDate <= end_recurrence_date) {
-                    startDateFromIteration = start_date.Add(timeSpanBofereNextValidTimeAfterStartDateAndNextValidTimeAfterDueDate);
-                    dueDateFromIteration = due_date.Add(timeSpanBofereNextValidTimeAfterStartDateAndNextValidTimeAfterDueDate);
+                    startDateFromIteration = start_date.Add(period);
+                    dueDateFromIteration = due_date.Add(period);
 
                     if (isCrossingMonths) {
                         int totalDaysOfMonths = DateTime.DaysInMonth(start_date.Year, start_date.Month) + DateTime.DaysInMonth(startDateFromIteration.Year, startDateFromIteration.Month);
-                        if (totalDaysOfMonths > timeSpanBofereNextValidTimeAfterStartDateAndNextValidTimeAfterDueDate.Days && timeSpanBofereNextValidTimeAfterStartDateAndNextValidTimeAfterDueDate.TotalDays > 31) {
-                            startDateFromIteration = startDateFromIteration.Add(new TimeSpan(totalDaysOfMonths - timeSpanBofereNextValidTimeAfterStartDateAndNextValidTimeAfterDueDate.Days, 0, 0, 0));
-                            dueDateFromIteration = dueDateFromIteration.Add(new TimeSpan(totalDaysOfMonths - timeSpanBofereNextValidTimeAfterStartDateAndNextValidTimeAfterDueDate.Days, 0, 0, 0));
+                        if (totalDaysOfMonths > period.Days && period.TotalDays > 31) {
+                            startDateFromIteration = startDateFromIteration.Add(new TimeSpan(totalDaysOfMonths - period.Days, 0, 0, 0));
+                            dueDateFromIteration = dueDateFromIteration.Add(new TimeSpan(totalDaysOfMonths - period.Days, 0, 0, 0));
                         }
                         int startDayOfStartIteration = startDateFromIteration.Day;
                         int monthDaysOfStartIteration = DateTime.DaysInMonth(startDateFromIteration.Year, startDateFromIteration.Month);
