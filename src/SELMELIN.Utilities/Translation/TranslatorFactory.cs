@@ -12,7 +12,7 @@ namespace SELMELIN.Utilities.Translation
         private static List<TranslatorInfo> _Infos = new List<TranslatorInfo>();
         private static string _Path = string.Empty;
         private static bool _LogUnknown = false;
-        private static TranslatorType _DefaultTranslator = TranslatorType.Sql;
+        private static TranslatorType _DefaultTranslator = DEFAULT_TYPE;
         private const TranslatorType DEFAULT_TYPE = TranslatorType.Sql;
         public const string COMPANY = "{company}";
         public const string LANGUAGE = "{language}";
@@ -47,7 +47,7 @@ namespace SELMELIN.Utilities.Translation
 
         public static void SetTranslatorType(TranslatorType type)
         {
-            _DefaultTranslator = type == TranslatorType.Invalid? TranslatorType.Sql : type;
+            _DefaultTranslator = type == TranslatorType.Invalid? DEFAULT_TYPE : type;
         }
 
         private class TranslatorInfo
@@ -213,7 +213,7 @@ namespace SELMELIN.Utilities.Translation
 
         public static TranslatorType GetTranslatorType(int translator_type)
         {
-            if (translator_type > 2 || translator_type < 0)
+            if (translator_type > (int)TranslatorType.Xml || translator_type < 0)
                 return TranslatorType.Invalid;
             else
                 return (TranslatorType)translator_type;

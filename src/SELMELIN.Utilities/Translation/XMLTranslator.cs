@@ -17,7 +17,7 @@ namespace SELMELIN.Utilities.Translation
         private string _language;
         private Func<string, int, string, ITranslator> _translatorRequest;
 
-        private FileInfo translatorFile => new FileInfo(_file.Replace("{company}", getCompanyName()).Replace("{language}", _language));
+        private FileInfo translatorFile => new FileInfo(_file.Replace(TranslatorFactory.COMPANY, getCompanyName()).Replace(TranslatorFactory.LANGUAGE, _language));
 
         private string getCompanyName()
         {
