@@ -205,19 +205,19 @@ namespace SELMELIN.Utilities.Reporting
                 }
                 if (cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()].ContainsKey("BorderBottom"))
                 {                    
-                    cellStyle.BorderBottom = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderBottom"]);
+                    cellStyle.BorderBottom = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderBottom"].ToString());
                 }
                 if (cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()].ContainsKey("BorderRight"))
                 {
-                    cellStyle.BorderRight = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderRight"]);
+                    cellStyle.BorderRight = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderRight"].ToString());
                 }
                 if (cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()].ContainsKey("BorderTop"))
                 {
-                    cellStyle.BorderTop = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderTop"]);
+                    cellStyle.BorderTop = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderTop"].ToString());
                 }
                 if (cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()].ContainsKey("BorderLeft"))
                 {
-                    cellStyle.BorderLeft = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderLeft"]);
+                    cellStyle.BorderLeft = (XLLineStyleEnum)(byte)Convert.ToInt32(cellStylesOverride[sheet[RowIndex, h.index].Value.ToString()]["BorderLeft"].ToString());
                 }
             }            
         }
