@@ -27,7 +27,6 @@ namespace SELMELIN.Utilities {
                 catch {
                     authentic = false;
                 }
-                search.Dispose();
                 entry.Dispose();
                 return authentic;
             }
